@@ -103,7 +103,7 @@ public class DungeonGenerator : MonoBehaviour
     public string coinpath = "itemcoin";
     public string oilpath = "itemoil";
     public string candlepath = "itemcandle";
-    public string basepath = "/Saved Data/PDTFiles/Required Objects/";
+    public string basepath = "PDTFiles/Required Objects/";
     [Space(5), Header("Object Toggles")]
     public bool addFloor = true;
     public bool addCeiling = true;
@@ -206,10 +206,11 @@ public class DungeonGenerator : MonoBehaviour
         rand = new System.Random(seed);
         // The array is sized one larger than the buffer in each axis.
         activeNodes = new GameObject[bufferSize + 1, bufferSize + 1];
-        // This must be allocated before PositionPooling, which writes to it.
-        unloadmap = new bool[mapsize, mapsize];
         scaleTranslations();
         Generate();
+        // This must be allocated before PositionPooling, which writes to it, and after Generate,
+        // which takes the size of a saved map.
+        unloadmap = new bool[mapsize, mapsize];
         PriorityChecking();
         spawnMobs();
         PositionPooling(bufferSize, false);
@@ -418,8 +419,7 @@ public class DungeonGenerator : MonoBehaviour
                 m.loadMap(currentMapPath);
             }
             // Fields are overwritten from the loaded map, so the arrays below and the pooling code
-            // match its size. unloadmap was allocated in Start using the inspector value, before
-            // this overwrite happens.
+            // match its size. Start allocates unloadmap after this, from the loaded size.
             mapsize = m.mapsize;
             maxFloors = m.levels;
             seed = m.seed;
@@ -1226,20 +1226,43 @@ public class DungeonGenerator : MonoBehaviour
     {
         try
         {
+#if UNITY_EDITOR
+            UnityEditor.AssetDatabase.CreateAsset(obj, "Assets/Resources/PDTFiles/Saved Data/CustomObjects.asset");
+            UnityEditor.AssetDatabase.SaveAssets();
+#endif
         }
         catch (Exception) { }
     }
 
     public static void SaveAsset(ScriptableObject obj)
     {
+#if UNITY_EDITOR
+        UnityEditor.EditorUtility.SetDirty(obj);
+        UnityEditor.AssetDatabase.SaveAssets();
+#endif
     }
 
     public static void SavePrefab(GameObject prefab, string savepath)
     {
+#if UNITY_EDITOR
+        UnityEditor.PrefabUtility.SaveAsPrefabAsset(prefab, savepath);
+#endif
     }
 
+    /// <summary>
+    /// Saves each custom object's slot where newCustomObject loads it, and each other object under
+    /// its key, where ItemManager loads it in build mode.
+    /// </summary>
     public static void ArchivePrefabsForBuild(List<CustomObject> mainObjects, Dictionary<string, GameObject> otherObjects)
     {
+        foreach (CustomObject obj in mainObjects)
+        {
+            SavePrefab(obj.slot, "Assets/Resources/PDTFiles/Required Objects/" + obj.savePathName + ".prefab");
+        }
+        foreach (KeyValuePair<string, GameObject> other in otherObjects)
+        {
+            SavePrefab(other.Value, "Assets/Resources/PDTFiles/Required Objects/" + other.Key + ".prefab");
+        }
     }
 
     /// <summary>

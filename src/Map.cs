@@ -129,7 +129,7 @@ public class Map
 			map[currentLevel, gx, gy] = TileType.VALUE_SPAWN;
 			
 			//Generate rooms
-			growRooms(roomrand, roomsize);
+			growRooms(roomsize, roomrand);
 			
 		}while(!confirmGeneration());
 		
@@ -429,10 +429,6 @@ public class Map
 		}
 	}
 	
-	/// <summary>
-	/// The arguments are taken in the order (roomsize, roomrand), while generateMap passes
-	/// (roomrand, roomsize).
-	/// </summary>
 	public void growRooms(int roomsize, int roomrand)
 	{
 		for(int y = 0; y <= mapsize; y++)
