@@ -203,7 +203,11 @@ public class DungeonScene
         { Engine.Step(FrameTime); }
     }
 
-    /// <summary>Moves the player by tiles and levels (up is -1), then sends the trigger messages and plays a frame.</summary>
+    /// <summary>
+    /// Moves the player by tiles and levels, then plays a frame. As Unity's physics would, the
+    /// trigger colliders that the player comes within a tile of get OnTriggerEnter, and those he
+    /// leaves OnTriggerExit.
+    /// </summary>
     public void Move(int east, int north, int up)
     {
         player.transform.position += new Vector3(east * 3, up * 5, north * 3);
