@@ -69,7 +69,7 @@ namespace UnityEngine
 
         static IEnumerable<Behaviour> Live()
         {
-            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<Behaviour>()).Where(b => b.enabled).ToList();
+            return Object.FindObjectsOfType<Behaviour>().Where(b => b.enabled).ToList();
         }
 
         static bool IsLive(Behaviour b)
