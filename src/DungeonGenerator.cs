@@ -178,11 +178,12 @@ public class DungeonGenerator : MonoBehaviour
     {
         emptyObject = new GameObject("emptyobject");
         customObjectContainer = Resources.Load("PDTFiles/Saved Data/CustomObjects", typeof(CustomObjectListContainer)) as CustomObjectListContainer;
-        // Only logged here; the loop below still reads customObjectContainer, so a missing asset
-        // throws at that point.
+        // A missing asset is logged, and the dungeon is built with no custom objects.
         if (customObjectContainer == null)
         {
             Debug.Log("Custom Objects File Corrupt or Missing - Open the Toolkit GUI to create a new Save File");
+            customObjectContainer = ScriptableObject.CreateInstance<CustomObjectListContainer>();
+            customObjectContainer.list.customObjects = new CustomObject[0];
         }
         spawns = new List<Vector3>();
         spawnedMobs = new List<GameObject>(100);
@@ -190,12 +191,13 @@ public class DungeonGenerator : MonoBehaviour
         {
             CustomObject o = customObjectContainer.list.customObjects[i];
             // When a prefab name is stored, the slot is resolved by name in the scene. The name is
-            // then rewritten from the slot, so every object must end up with a non-null slot.
+            // then rewritten from the slot, when one was found.
             if (!string.IsNullOrEmpty(o.prefabName))
             {
                 o.slot = GameObject.Find(o.prefabName);
             }
-            o.prefabName = o.slot.name;
+            if (o.slot != null)
+            { o.prefabName = o.slot.name; }
         }
         if (randomSeedMode)
         {
@@ -461,8 +463,8 @@ public class DungeonGenerator : MonoBehaviour
                     try { cT = m.map[l, i, j]; }
                     catch { newWall(i, j, l, nodes[l, i, j]); }
                     // Here the north neighbour alone keeps VALUE_NOTLOADED when out of range,
-                    // rather than VALUE_EMPTY. At the top edge this counts as non-empty in the
-                    // wall test below.
+                    // rather than VALUE_EMPTY. Every map is padded past its top edge, so there it
+                    // reads the padding.
                     try { nT = m.map[l, i, j + 1]; }
                     catch { }
                     try { nrT = m.map[l, i + 1, j + 1]; }
@@ -739,10 +741,9 @@ public class DungeonGenerator : MonoBehaviour
                         r3 = rand.Next(200);
                         if (!obj.toggle)
                         { continue; }
-                        // With useChance set, genChance is read as a fraction. Because the roll
-                        // runs from 0 to 199, a genChance of 1 passes only for r3 ≤ 100, roughly
-                        // half the time.
-                        if (r3 > (int)(100 * obj.genChance) && obj.useChance)
+                        // With useChance set, genChance is read as a fraction of the roll, which
+                        // runs from 0 to 199.
+                        if (r3 > (int)(200 * obj.genChance) && obj.useChance)
                         { continue; }
                         bool result = false;
                         int dir = 0;
@@ -835,10 +836,10 @@ public class DungeonGenerator : MonoBehaviour
                         { goto extension; }
 
                     checkSouth:
+                        prioritize = OrientationEnum.Southbound;
                         if (!result && south)
                         {
                             lastchecktype = true;
-                            prioritize = OrientationEnum.Southbound;
                             // A named preset replaces the requirements in place. The automatic
                             // variant starts again from the saved copy so that the variant
                             // transforms are not applied twice.
@@ -893,10 +894,10 @@ public class DungeonGenerator : MonoBehaviour
                         else if (result) goto extension;
 
                     checkEast:
+                        prioritize = OrientationEnum.Eastbound;
                         if (!result && east)
                         {
                             lastchecktype = true;
-                            prioritize = OrientationEnum.Eastbound;
                             if (obj.genRequirements.EastboundPreset != NeighborRequirementPreset.AutomaticEastbound)
                                 obj.genRequirements.initPreset(obj.genRequirements.EastboundPreset);
                             else
@@ -949,10 +950,10 @@ public class DungeonGenerator : MonoBehaviour
                         { goto extension; }
 
                     checkWest:
+                        prioritize = OrientationEnum.Westbound;
                         if (!result && west)
                         {
                             lastchecktype = true;
-                            prioritize = OrientationEnum.Westbound;
                             if (obj.genRequirements.WestboundPreset != NeighborRequirementPreset.AutomaticWestbound)
                                 obj.genRequirements.initPreset(obj.genRequirements.WestboundPreset);
                             else
@@ -1298,6 +1299,7 @@ public class DungeonGenerator : MonoBehaviour
                 }
             }
         }
+        reader.Close();
         omapsize = ms;
         oseed = s;
         orand = new System.Random(s);
@@ -1329,7 +1331,7 @@ public class DungeonGenerator : MonoBehaviour
         if (!obj.toggle)
         { return null; }
         // emptyObject is always named "emptyobject", so a fresh prefab instance is always created.
-        // If loading fails, the shared emptyObject itself gets moved and reparented.
+        // If loading fails, a new empty object takes its place.
         GameObject customObject = emptyObject;
         if (customObject.name == "emptyobject")
         {
@@ -1340,6 +1342,7 @@ public class DungeonGenerator : MonoBehaviour
             catch (Exception e)
             {
                 Debug.Log(e.StackTrace + "\nObject ID : " + id);
+                customObject = new GameObject("emptyobject");
             }
         }
         if (customObject.GetComponent<SpawnableMob>() != null)

@@ -128,9 +128,9 @@ public class ItemManager : MonoBehaviour
 		
 		
 		
-		// Candles never fly to the player. Other items lerp 4% of the remaining distance each
-		// frame and are collected within 0.3 units.
-		if(triggered && item != ItemType.CANDLE)
+		// Candles and empty rolls never fly to the player. Other items lerp 4% of the remaining
+		// distance each frame and are collected within 0.3 units.
+		if(triggered && item != ItemType.CANDLE && item != ItemType.NULL)
 		{
 			obj.transform.position = Vector3.Lerp(obj.transform.position, GameObject.Find("Player").transform.position, 0.04f);
 		
@@ -185,8 +185,9 @@ public class ItemManager : MonoBehaviour
 	
 	void OnTriggerEnter(Collider col)
 	{
-		// Any collider sets this, not only the player's.
-		triggered = true;	
+		// Only the player's collider sets this.
+		if(col.gameObject.name == "Player")
+			triggered = true;	
 	}
 }
 

@@ -330,7 +330,7 @@ public class Map
 					// This divisor is a float and is not truncated. The test only passes when 10 /
 					// branchchance divides the draw exactly.
 					if(r.Next(1000) % (10f / branchchance) == 0f)
-					generateCorridor(x, y - hoz, length / 2, 0, hoz, currentLevel);
+					generateCorridor(x, y - hoz, length / 2, 0, -hoz, currentLevel);
 				}
 				else
 				{
@@ -338,7 +338,7 @@ public class Map
 					generateCorridor(x + hoz, y, length / 2, hoz, 0, currentLevel);
 				
 					if(r.Next(1000) % (10f / branchchance) == 0f)
-					generateCorridor(x - hoz, y, length / 2, 0, hoz, currentLevel);
+					generateCorridor(x - hoz, y, length / 2, -hoz, 0, currentLevel);
 				}
 				
 				wait = true;
@@ -610,9 +610,8 @@ public class Map
 		// Skips the "-" separator line.
 		r.ReadLine();
 		
-		// This array has no padding ring, unlike the one the constructor makes. Its sides are
-		// exactly msizei.
-		short[,,] newMap = new short[leveli, msizei, msizei];
+		// Padded as the constructor pads it, so the generators' neighbour reads stay inside.
+		short[,,] newMap = new short[leveli, msizei + 2, msizei + 2];
 		
 		for(int l = 0; l < leveli; l++)
 		{
@@ -633,6 +632,7 @@ public class Map
 			}
 		}
 		
+		r.Close();
 		mapsize = msizei;
 		this.seed = seedi;
 		// Reseeding from the saved seed makes later generation on this map repeat what the same
@@ -686,7 +686,7 @@ public class Map
 		
 		r.ReadLine();
 		
-		short[,,] newMap = new short[leveli, msizei, msizei];
+		short[,,] newMap = new short[leveli, msizei + 2, msizei + 2];
 		
 		for(int l = 0; l < leveli; l++)
 		{

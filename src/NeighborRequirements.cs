@@ -701,20 +701,20 @@ public class NeighborRequirements : System.ICloneable {
                 this.north = TileType.VALUE_EMPTY;
                 this.northeast = TileType.VALUE_EMPTY;
                 this.west = TileType.VALUE_EMPTY;
-                this.center = TileType.VALUE_ROOM;
+                this.center = TileType.VALUE_ROOM2;
                 this.east = TileType.VALUE_EMPTY;
                 this.southwest = TileType.VALUE_EMPTY;
-                this.south = TileType.VALUE_ROOM;
+                this.south = TileType.VALUE_ROOM2;
                 this.southeast = TileType.VALUE_EMPTY;
                 this.above = NOREQUIREMENT;
                 this.below = NOREQUIREMENT;
                 break;
             case NeighborRequirementPreset.Room2Deadend_SOUTH:
                 this.northwest = TileType.VALUE_EMPTY;
-                this.north = TileType.VALUE_ROOM;
+                this.north = TileType.VALUE_ROOM2;
                 this.northeast = TileType.VALUE_EMPTY;
                 this.west = TileType.VALUE_EMPTY;
-                this.center = TileType.VALUE_ROOM;
+                this.center = TileType.VALUE_ROOM2;
                 this.east = TileType.VALUE_EMPTY;
                 this.southwest = TileType.VALUE_EMPTY;
                 this.south = TileType.VALUE_EMPTY;
@@ -726,8 +726,8 @@ public class NeighborRequirements : System.ICloneable {
                 this.northwest = TileType.VALUE_EMPTY;
                 this.north = TileType.VALUE_EMPTY;
                 this.northeast = TileType.VALUE_EMPTY;
-                this.west = TileType.VALUE_ROOM;
-                this.center = TileType.VALUE_ROOM;
+                this.west = TileType.VALUE_ROOM2;
+                this.center = TileType.VALUE_ROOM2;
                 this.east = TileType.VALUE_EMPTY;
                 this.southwest = TileType.VALUE_EMPTY;
                 this.south = TileType.VALUE_EMPTY;
@@ -740,8 +740,8 @@ public class NeighborRequirements : System.ICloneable {
                 this.north = TileType.VALUE_EMPTY;
                 this.northeast = TileType.VALUE_EMPTY;
                 this.west = TileType.VALUE_EMPTY;
-                this.center = TileType.VALUE_ROOM;
-                this.east = TileType.VALUE_ROOM;
+                this.center = TileType.VALUE_ROOM2;
+                this.east = TileType.VALUE_ROOM2;
                 this.southwest = TileType.VALUE_EMPTY;
                 this.south = TileType.VALUE_EMPTY;
                 this.southeast = TileType.VALUE_EMPTY;

@@ -18,6 +18,8 @@ public class OpenDoor : MonoBehaviour
     {
         down = gameObject.transform.position;
         up = down + new Vector3(0, 2.4f, 0);
+        // Only a door with a lock child is locked.
+        locked = gameObject.transform.Find("lock") != null;
         // Next(1000) gives 0 to 999, so 699 of 1000 values (about 70%) unlock the door and remove
         // its lock child.
         if(r.Next(1000) > 300 && gameObject.transform.Find("lock") != null)

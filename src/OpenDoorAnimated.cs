@@ -18,6 +18,7 @@ public class OpenDoorAnimated : MonoBehaviour
     void Start()
     {
         anim = GetComponent<Animation>();
+        locked = gameObject.transform.Find("lock") != null;
         // About 70% of doors that have a lock child start unlocked.
         if (r.Next(1000) > 300 && gameObject.transform.Find("lock") != null)
         {
@@ -33,8 +34,16 @@ public class OpenDoorAnimated : MonoBehaviour
     }
     void OnTriggerEnter(Collider other)
     {
-        // The open flag keeps repeated trigger events from replaying the same clip.
-        if (!open)
+        // A locked door takes a key, as OpenDoor does. The open flag keeps repeated trigger events
+        // from replaying the same clip.
+        PlayerInventory pi = GameObject.Find("Player").GetComponent<PlayerInventory>();
+        if (locked && pi.keys > 0)
+        {
+            pi.keys--;
+            locked = false;
+            Destroy(gameObject.transform.Find("lock").gameObject);
+        }
+        if (!open && !locked)
         {
             anim.Play("Open");
             open = !open;

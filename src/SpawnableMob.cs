@@ -116,7 +116,7 @@ public class SpawnableMob : MonoBehaviour
                     }
                     else if (currentRayCast.collider.gameObject.name != followName)
                     {
-                        lastKnownPos = new Vector3(rand.Next(100, 100), rand.Next(-20, 20), rand.Next(100, 100));
+                        lastKnownPos = new Vector3(rand.Next(-100, 100), rand.Next(-20, 20), rand.Next(-100, 100));
                     }
                 }
                 catch (Exception e)
@@ -140,7 +140,7 @@ public class SpawnableMob : MonoBehaviour
             yield return new WaitForEndOfFrame();
 
             // Calculate velocity: Velocity = DeltaPosition / DeltaTime
-            velocity = (lastPos - transform.position) / Time.deltaTime;
+            velocity = (transform.position - lastPos) / Time.deltaTime;
         }
     }
 }

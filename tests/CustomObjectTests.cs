@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 using static Scenes;
@@ -58,6 +59,14 @@ public class CustomObjectTests
         NeighborRequirements after = scene.customObjects[1].genRequirements;
         NeighborRequirements authored = new NeighborRequirements(NeighborRequirementPreset.CorridorDeadend_NORTH);
         Assert.Equal((authored.NorthboundPreset, authored.south, authored.west, authored.patternRotated), (after.NorthboundPreset, after.south, after.west, after.patternRotated));
+
+        // With the north preset alone, the other sides are passed over and each match placed once.
+        scene = new DungeonScene("seed=3");
+        NeighborRequirements northOnly = scene.customObjects[1].genRequirements;
+        northOnly.SouthboundPreset = northOnly.EastboundPreset = northOnly.WestboundPreset = NeighborRequirementPreset.NoRequirements;
+        Assert.True(Task.Run(() => scene.Step()).Wait(TimeSpan.FromSeconds(20)), "Generate hangs");
+        Assert.All(Inner(scene.generator.m), c => Assert.Equal(Matches(scene, northOnly, c) ? 1 : 0, Children(scene, c, "Statue").Length));
+        Assert.Contains(Inner(scene.generator.m), c => Children(scene, c, "Statue").Length == 1);
     }
 
     [Fact]
@@ -82,7 +91,7 @@ public class CustomObjectTests
         Map m = scene.generator.m;
         int rooms = Cells(m).Count(c => m.map[c.l, c.i, c.j] == TileType.VALUE_ROOM);
         int chests = Cells(m).Count(c => Children(scene, c, "Chest").Length == 1);
-        // A roll runs from 0 to 199, and only 0 is not over 100 * 0.
+        // A roll runs from 0 to 199, and only 0 is not over 200 * 0.
         Assert.InRange(chests, 0, rooms / 50);
         Assert.Equal(Cells(m).Where(c => m.map[c.l, c.i, c.j] == TileType.VALUE_ROOM || m.map[c.l, c.i, c.j] == TileType.VALUE_ROOM2),
             Cells(m).Where(c => Children(scene, c, "Crate").Length == 1));
@@ -102,6 +111,27 @@ public class CustomObjectTests
             Assert.Equal(t == TileType.VALUE_ROOM2, Children(scene, c, "Crate").Length == 1);
         }
         Assert.Contains(Inner(m), c => m.map[c.l, c.i, c.j] == TileType.VALUE_ROOM);
+    }
+
+    [Fact]
+    public void MissingListSlotOrPrefab_IsPassedOver_AndTheRestIsBuilt()
+    {
+        // Without the saved list, the dungeon is built with no custom objects.
+        DungeonScene scene = new DungeonScene("seed=3");
+        UnityEditor.AssetDatabase.CreateAsset(new TextAsset(""), "Assets/Resources/PDTFiles/Saved Data/CustomObjects.asset");
+        Assert.Contains("Custom Objects File Corrupt or Missing", Log(() => scene.Step(2)));
+        Assert.Equal(300, scene.generator.nodes.Cast<GameObject>().Count(n => n.activeSelf));
+
+        // A slot missing from the scene keeps its stored name. A prefab missing from Resources
+        // leaves an empty object of its own, and the objects after it are still made.
+        scene = new DungeonScene("seed=3");
+        scene.customObjects[0].savePathName = "NotArchived";
+        scene.customObjects[1].prefabName = "NotInTheScene";
+        scene.Step();
+        Map m = scene.generator.m;
+        Assert.Equal(Cells(m).Count(c => m.map[c.l, c.i, c.j] == TileType.VALUE_ENTRANCE || m.map[c.l, c.i, c.j] == TileType.VALUE_ENTRANCE2),
+            Cells(m).Sum(c => Children(scene, c, "Lantern").Length));
+        Assert.Contains(Inner(m), c => Children(scene, c, "NotInTheScene").Length == 1);
     }
 
     [Fact]
@@ -132,7 +162,7 @@ public class CustomObjectTests
         UnityEngine.Object.Instantiate(scene.generator.drawer);
         string log = Log(() => scene.Step(2));
         Assert.Contains("Map Loaded From Build Archive", log);
-        Assert.Equal(Tiles(saved), scene.generator.m.map);
+        Assert.Equal(Tiles(saved), Tiles(scene.generator.m));
 
         Assert.Same(Resources.Load("PDTFiles/Required Objects/itemkey"), ItemManager.key);
         Assert.Same(Resources.Load("PDTFiles/Required Objects/itemcandle"), ItemManager.candle);

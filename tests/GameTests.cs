@@ -134,6 +134,16 @@ public class GameTests
         Assert.Equal(0, inventory.keys);
         Assert.NotNull(locked[1].transform.Find("lock"));
         Assert.Equal(-3f, locked[1].transform.position.y);
+
+        // A door with no lock child opens and keeps the key.
+        GameObject plain = UnityEngine.Object.Instantiate(scene.generator.door);
+        plain.transform.Find("lock").parent = null;
+        scene.Step();
+        inventory.keys = 1;
+        plain.SendMessage("OnTriggerEnter", player);
+        scene.Step(200);
+        Assert.Equal(1, inventory.keys);
+        Assert.Equal(2.4f, plain.transform.position.y, 1);
     }
 
     [Fact]
@@ -146,6 +156,20 @@ public class GameTests
         foreach (string message in new[] { "OnTriggerEnter", "OnTriggerEnter", "OnTriggerExit", "OnTriggerExit" })
         { cell.SendMessage(message, player); }
         Assert.Equal(new[] { "Open", "Close" }, cell.GetComponent<Animation>().played);
+
+        // A cell that keeps its lock opens only for a key, which it takes.
+        new GameObject("lock").transform.parent = scene.generator.cell2.transform;
+        GameObject[] cells = Enumerable.Range(0, 60).Select(i => UnityEngine.Object.Instantiate(scene.generator.cell2)).ToArray();
+        scene.Step();
+        GameObject locked = cells.First(c => c.transform.Find("lock") != null);
+        PlayerInventory inventory = scene.player.GetComponent<PlayerInventory>();
+        inventory.keys = 0;
+        locked.SendMessage("OnTriggerEnter", player);
+        Assert.Empty(locked.GetComponent<Animation>().played);
+        inventory.keys = 1;
+        locked.SendMessage("OnTriggerEnter", player);
+        Assert.Equal(new[] { "Open" }, locked.GetComponent<Animation>().played);
+        Assert.Equal(0, inventory.keys);
     }
 
     [Fact]
@@ -167,5 +191,18 @@ public class GameTests
         scene.Step(15);
         Assert.Equal(scene.player.transform.position.ToString(), chaser.GetComponent<NavMeshAgent>().destination.ToString());
         Assert.True(Vector3.Distance(chaser.transform.position, scene.player.transform.position) < 5.9f);
+
+        // A mob at its last sighting that sees only a wall wanders off to a random point.
+        new GameObject("Target").transform.position = new Vector3(1000, 0, 0);
+        new GameObject("Wall").AddComponent<Collider>().transform.position = new Vector3(1000, 0, 1);
+        SpawnableMob wanderer = new GameObject("Wanderer").AddComponent<SpawnableMob>();
+        wanderer.gameObject.AddComponent<NavMeshAgent>();
+        wanderer.transform.position = new Vector3(1000, 0, 2);
+        wanderer.followName = "Target";
+        wanderer.Spawn();
+        scene.Step(25);
+        Vector3 wander = wanderer.GetComponent<NavMeshAgent>().destination;
+        Assert.InRange(wander.x, -100, 99);
+        Assert.InRange(wander.z, -100, 99);
     }
 }

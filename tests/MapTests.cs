@@ -58,11 +58,14 @@ public class MapTests
         foreach (Map read in new[] { loaded, fromText })
         {
             Assert.Equal((m.mapsize, m.seed, m.levels), (read.mapsize, read.seed, read.levels));
-            Assert.Equal(Tiles(m), read.map);
+            Assert.Equal(Tiles(m), Tiles(read));
         }
         Assert.Equal((m.mapsize, m.seed, m.levels), (size, seed, floors));
         Assert.Equal(Tiles(m), data);
         Assert.Equal(new System.Random(m.seed).Next(), rand.Next());
+        // Rooms grow on a loaded map as on a generated one.
+        loaded.growRooms(2, 2);
+        fromText.growRooms(2, 2);
     }
 
     [Fact]
@@ -81,8 +84,8 @@ public class MapTests
         });
         Assert.Equal(3, log.Split('\n').Count(line => line.Trim() == "Map Corrupted / seven"));
         Assert.Equal((0, 0, 0), (loaded.seed, fromText.seed, seed));
-        Assert.Equal(new short[,,] { { { 2, 3 }, { 4, 5 } } }, loaded.map);
-        Assert.Equal(loaded.map, fromText.map);
+        Assert.Equal(new short[,,] { { { 2, 3 }, { 4, 5 } } }, Tiles(loaded));
+        Assert.Equal(Tiles(loaded), Tiles(fromText));
     }
 
     [Theory]
@@ -107,6 +110,16 @@ public class MapTests
         check(authored.WestboundPreset, r => r.initWestboundVariant());
         Assert.Equal(Slots(new NeighborRequirements(north)), Slots(authored));
         Assert.False(authored.patternRotated);
+    }
+
+    [Fact]
+    public void Room2Deadends_AreTheRoom1Deadends_OfTheSecondRoomKind()
+    {
+        for (int side = 0; side < 4; side++)
+        {
+            short[] room1 = Slots(new NeighborRequirements(NeighborRequirementPreset.Room1Deadend_NORTH + side));
+            Assert.Equal(room1.Select(t => t == TileType.VALUE_ROOM ? TileType.VALUE_ROOM2 : t), Slots(new NeighborRequirements(NeighborRequirementPreset.Room2Deadend_NORTH + side)));
+        }
     }
 
     [Fact]

@@ -53,7 +53,7 @@ public class SceneTests
 
         DungeonScene scene = Play("mapsize=20", "useSavedMap=true", "currentMapPath=" + path);
         Assert.Equal(50, scene.generator.mapsize);
-        Assert.Equal(Tiles(big), scene.generator.m.map);
+        Assert.Equal(Tiles(big), Tiles(scene.generator.m));
         Assert.Equal(300, scene.generator.nodes.Cast<GameObject>().Count(n => n.activeSelf));
     }
 
@@ -79,7 +79,7 @@ public class SceneTests
     [Fact]
     public void Minimap_DrawsTheExploredLevel_AndMHidesAndShowsIt()
     {
-        DungeonScene scene = Play("seed=3");
+        DungeonScene scene = Play("seed=4");
         Map m = scene.generator.m;
         // Stairs on a level that the player has not yet seen from the spawn.
         var stairs = Inner(m).First(c => (m.map[c.l, c.i, c.j] == TileType.VALUE_STAIRSDOWN || m.map[c.l, c.i, c.j] == TileType.VALUE_STAIRSUP) && Center(scene, c.l, 0, 0).y != scene.player.transform.position.y);
