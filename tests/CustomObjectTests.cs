@@ -41,7 +41,7 @@ public class CustomObjectTests
     }
 
     [Fact]
-    public void AutoDirectional_PlacesOneObjectPerMatchingSide_TurnedToFaceIt()
+    public async Task AutoDirectional_PlacesOneObjectPerMatchingSide_TurnedToFaceIt()
     {
         DungeonScene scene = Play("seed=3");
         // A match of the north preset turns the object round; east and west turn it a quarter.
@@ -64,7 +64,7 @@ public class CustomObjectTests
         scene = new DungeonScene("seed=3");
         NeighborRequirements northOnly = scene.customObjects[1].genRequirements;
         northOnly.SouthboundPreset = northOnly.EastboundPreset = northOnly.WestboundPreset = NeighborRequirementPreset.NoRequirements;
-        Assert.True(Task.Run(() => scene.Step()).Wait(TimeSpan.FromSeconds(20)), "Generate hangs");
+        await Task.Run(() => scene.Step()).WaitAsync(TimeSpan.FromSeconds(20));
         Assert.All(Inner(scene.generator.m), c => Assert.Equal(Matches(scene, northOnly, c) ? 1 : 0, Children(scene, c, "Statue").Length));
         Assert.Contains(Inner(scene.generator.m), c => Children(scene, c, "Statue").Length == 1);
     }
