@@ -22,7 +22,7 @@ public class OpenDoor : MonoBehaviour
         locked = gameObject.transform.Find("lock") != null;
         // Next(1000) gives 0 to 999, so 699 of 1000 values (about 70%) unlock the door and remove
         // its lock child.
-        if(r.Next(1000) > 300 && gameObject.transform.Find("lock") != null)
+        if(r.Next(1000) > 300 && locked)
         {
             locked = false;
             Destroy(gameObject.transform.Find("lock").gameObject);

@@ -20,7 +20,7 @@ public class OpenDoorAnimated : MonoBehaviour
         anim = GetComponent<Animation>();
         locked = gameObject.transform.Find("lock") != null;
         // About 70% of doors that have a lock child start unlocked.
-        if (r.Next(1000) > 300 && gameObject.transform.Find("lock") != null)
+        if (r.Next(1000) > 300 && locked)
         {
             locked = false;
             Destroy(gameObject.transform.Find("lock").gameObject);
