@@ -177,15 +177,10 @@ public class Map
 		
 		if(!fail)
 		{
-			int gx = spawnx;
-			int gy = spawny;
-			
-			int lvl = level;
-			
-			generateCorridor(gx, gy, mapsize, 1, 0, lvl);
-			generateCorridor(gx, gy, mapsize, -1, 0, lvl);
-			generateCorridor(gx, gy, mapsize, 0, 1, lvl);
-			generateCorridor(gx, gy, mapsize, 0, -1, lvl);
+			generateCorridor(spawnx, spawny, mapsize, 1, 0, level);
+			generateCorridor(spawnx, spawny, mapsize, -1, 0, level);
+			generateCorridor(spawnx, spawny, mapsize, 0, 1, level);
+			generateCorridor(spawnx, spawny, mapsize, 0, -1, level);
 		}
 		
 		return !fail;
@@ -322,7 +317,7 @@ public class Map
 				else
 					hoz = -1;
 				
-				if(horizontal != 0f)
+				if(horizontal != 0)
 				{
 					//Create new corridors.
 					generateCorridor(x, y + hoz, length / 2, 0, hoz, currentLevel);
@@ -569,12 +564,12 @@ public class Map
 	
 	public void loadMap(string path)
 	{
-		StreamReader r = new StreamReader(path);
+		StreamReader reader = new StreamReader(path);
 		
 		
-		string msize = r.ReadLine().Replace("Mapsize =", string.Empty);
-		string seed = r.ReadLine().Replace("Seed =", string.Empty);
-		string levels = r.ReadLine().Replace("Levels =", string.Empty);
+		string msize = reader.ReadLine().Replace("Mapsize =", string.Empty);
+		string seed = reader.ReadLine().Replace("Seed =", string.Empty);
+		string levels = reader.ReadLine().Replace("Levels =", string.Empty);
 		
 		int msizei = 0;
 		int seedi = 0;
@@ -608,7 +603,7 @@ public class Map
 		}
 		
 		// Skips the "-" separator line.
-		r.ReadLine();
+		reader.ReadLine();
 		
 		// Padded as the constructor pads it, so the generators' neighbour reads stay inside.
 		short[,,] newMap = new short[leveli, msizei + 2, msizei + 2];
@@ -622,7 +617,7 @@ public class Map
 					try
 					{
 						// A tile line that fails to parse is logged and left at 0.
-						newMap[l, i, j] = short.Parse(r.ReadLine());
+						newMap[l, i, j] = short.Parse(reader.ReadLine());
 					}
 					catch
 					{
@@ -632,7 +627,7 @@ public class Map
 			}
 		}
 		
-		r.Close();
+		reader.Close();
 		mapsize = msizei;
 		this.seed = seedi;
 		// Reseeding from the saved seed makes later generation on this map repeat what the same
@@ -648,12 +643,12 @@ public class Map
 	/// </summary>
 	public void loadMapFromString(string text)
 	{
-		StringReader r = new StringReader(text);
+		StringReader reader = new StringReader(text);
 		
 		
-		string msize = r.ReadLine().Replace("Mapsize =", string.Empty);
-		string seed = r.ReadLine().Replace("Seed =", string.Empty);
-		string levels = r.ReadLine().Replace("Levels =", string.Empty);
+		string msize = reader.ReadLine().Replace("Mapsize =", string.Empty);
+		string seed = reader.ReadLine().Replace("Seed =", string.Empty);
+		string levels = reader.ReadLine().Replace("Levels =", string.Empty);
 		
 		int msizei = 0;
 		int seedi = 0;
@@ -684,7 +679,7 @@ public class Map
 			Debug.Log("Map Corrupted / " + levels);
 		}
 		
-		r.ReadLine();
+		reader.ReadLine();
 		
 		short[,,] newMap = new short[leveli, msizei + 2, msizei + 2];
 		
@@ -696,7 +691,7 @@ public class Map
 				{
 					try
 					{
-						newMap[l, i, j] = short.Parse(r.ReadLine());
+						newMap[l, i, j] = short.Parse(reader.ReadLine());
 					}
 					catch
 					{
