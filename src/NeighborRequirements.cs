@@ -73,10 +73,10 @@ public class NeighborRequirements : System.ICloneable {
    /// The directional variants are bound before the slots are filled. initPreset sets
    /// NorthboundPreset again and clears the rotation flag.
    /// </summary>
-   public NeighborRequirements(NeighborRequirementPreset presetA)
+   public NeighborRequirements(NeighborRequirementPreset preset)
     {
-        this.NorthboundPreset = presetA;
-        bindDirectionalPresets(presetA);
+        this.NorthboundPreset = preset;
+        bindDirectionalPresets(preset);
         initPreset(NorthboundPreset);
     }
 
@@ -105,39 +105,39 @@ public class NeighborRequirements : System.ICloneable {
     /// without rotating. Only these six _NORTH families are mapped. For any other preset, including
     /// RoomsDeadend_NORTH, the south, east and west fields keep whatever value they already had.
     /// </summary>
-    public void bindDirectionalPresets(NeighborRequirementPreset presetA)
+    public void bindDirectionalPresets(NeighborRequirementPreset preset)
     {
-        if (presetA == NeighborRequirementPreset.CorridorDeadend_NORTH)
+        if (preset == NeighborRequirementPreset.CorridorDeadend_NORTH)
         {
             this.SouthboundPreset = NeighborRequirementPreset.CorridorDeadend_SOUTH;
             this.EastboundPreset = NeighborRequirementPreset.CorridorDeadend_EAST;
             this.WestboundPreset = NeighborRequirementPreset.CorridorDeadend_WEST;
         }
-        else if (presetA == NeighborRequirementPreset.Doorways_NORTH)
+        else if (preset == NeighborRequirementPreset.Doorways_NORTH)
         {
             this.SouthboundPreset = NeighborRequirementPreset.Doorways_SOUTH;
             this.EastboundPreset = NeighborRequirementPreset.Doorways_EAST;
             this.WestboundPreset = NeighborRequirementPreset.Doorways_WEST;
         }
-        else if (presetA == NeighborRequirementPreset.DoorwayType1_NORTH)
+        else if (preset == NeighborRequirementPreset.DoorwayType1_NORTH)
         {
             this.SouthboundPreset = NeighborRequirementPreset.DoorwayType1_SOUTH;
             this.EastboundPreset = NeighborRequirementPreset.DoorwayType1_EAST;
             this.WestboundPreset = NeighborRequirementPreset.DoorwayType1_WEST;
         }
-        else if (presetA == NeighborRequirementPreset.DoorwayType2_NORTH)
+        else if (preset == NeighborRequirementPreset.DoorwayType2_NORTH)
         {
             this.SouthboundPreset = NeighborRequirementPreset.DoorwayType2_SOUTH;
             this.EastboundPreset = NeighborRequirementPreset.DoorwayType2_EAST;
             this.WestboundPreset = NeighborRequirementPreset.DoorwayType2_WEST;
         }
-        else if (presetA == NeighborRequirementPreset.Room1Deadend_NORTH)
+        else if (preset == NeighborRequirementPreset.Room1Deadend_NORTH)
         {
             this.SouthboundPreset = NeighborRequirementPreset.Room1Deadend_SOUTH;
             this.EastboundPreset = NeighborRequirementPreset.Room1Deadend_EAST;
             this.WestboundPreset = NeighborRequirementPreset.Room1Deadend_WEST;
         }
-        else if (presetA == NeighborRequirementPreset.Room2Deadend_NORTH)
+        else if (preset == NeighborRequirementPreset.Room2Deadend_NORTH)
         {
             this.SouthboundPreset = NeighborRequirementPreset.Room2Deadend_SOUTH;
             this.EastboundPreset = NeighborRequirementPreset.Room2Deadend_EAST;
@@ -812,19 +812,19 @@ public class NeighborRequirements : System.ICloneable {
 
         //NW-SW-SE-NE-EastReq-NorthReq-WestReq-SouthReq-NorthEast
 
-        short TopLeft = this.northeast;
+        short savedNortheast = this.northeast;
         this.northeast = this.northwest;
         this.northwest = this.southwest;
         this.southwest = this.southeast;
-        this.southeast = TopLeft;
+        this.southeast = savedNortheast;
 
         // The edges use the same clockwise cycle: N goes to E, E to S, S to W, and W to N. The
         // saved east value ends up in south.
-        short Outer = this.east;
+        short savedEast = this.east;
         this.east = this.north;
         this.north = this.west;
         this.west = this.south;
-        this.south = Outer;
+        this.south = savedEast;
     }
 
     /// <summary>
@@ -838,21 +838,21 @@ public class NeighborRequirements : System.ICloneable {
 
         // These are four independent two-way swaps, NW with SE, N with S, NE with SW, and E with
         // W. They can be done in any order, but each one needs its own temporary value.
-        short topLeft = this.southeast;
+        short savedSoutheast = this.southeast;
         this.southeast = this.northwest;
-        this.northwest = topLeft;
+        this.northwest = savedSoutheast;
 
-        short outerTop = this.south;
+        short savedSouth = this.south;
         this.south = this.north;
-        this.north = outerTop;
+        this.north = savedSouth;
 
-        short topRight = this.southwest;
+        short savedSouthwest = this.southwest;
         this.southwest = this.northeast;
-        this.northeast = topRight;
+        this.northeast = savedSouthwest;
 
-        short fourthOuter = this.east;
+        short savedEast = this.east;
         this.east = this.west;
-        this.west = fourthOuter;
+        this.west = savedEast;
     }
 
     /// <summary>
@@ -867,19 +867,19 @@ public class NeighborRequirements : System.ICloneable {
 
         // The corners move one step counter-clockwise: NW goes to SW, SW to SE, SE to NE, and NE
         // to NW. The saved southwest value ends up in southeast.
-        short TopLeft = this.southwest;
+        short savedSouthwest = this.southwest;
         this.southwest = this.northwest;
         this.northwest = this.northeast;
         this.northeast = this.southeast;
-        this.southeast = TopLeft;
+        this.southeast = savedSouthwest;
 
         // The edges use the same counter-clockwise cycle: N goes to W, W to S, S to E, and E to N.
         // The saved west value ends up in south.
-        short Outer = this.west;
+        short savedWest = this.west;
         this.west = this.north;
         this.north = this.east;
         this.east = this.south;
-        this.south = Outer;
+        this.south = savedWest;
     }
 
 
