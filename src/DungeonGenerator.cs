@@ -437,9 +437,9 @@ public class DungeonGenerator : MonoBehaviour
                 for (int l = 0; l < m.levels; l++)
                 {
                     // This single roll in the range 0 to 199 decides several decorations at once
-                    // through divisibility tests. For example, r3 = 99 meets % 9 and % 11, so its
+                    // through divisibility tests. For example, a roll of 99 meets % 9 and % 11, so its
                     // torch test fails while a firepit and painting 1 can still appear.
-                    int r3 = rand.Next(200);
+                    int roll = rand.Next(200);
                     short cT = TileType.VALUE_NOTLOADED;
                     short nT = TileType.VALUE_NOTLOADED;
                     short ulT = TileType.VALUE_NOTLOADED;
@@ -499,7 +499,7 @@ public class DungeonGenerator : MonoBehaviour
                         // Torches appear on rolls divisible by 9 but not by 11: 23 of the 200
                         // values, 0 to 198 in steps of 9, minus 0, 99 and 198. A torch is placed
                         // facing each corridor neighbour, so one wall tile can get several.
-                        if (r3 % 9 == 0 && r3 % 11 != 0 && addTorch)
+                        if (roll % 9 == 0 && roll % 11 != 0 && addTorch)
                         {
                             if (lT == TileType.VALUE_CORRIDOR)
                             {
@@ -578,7 +578,7 @@ public class DungeonGenerator : MonoBehaviour
                     {
                         // A firepit needs all four orthogonal neighbours to be non-empty, so it
                         // only appears away from room edges.
-                        if (r3 % 11 == 0 && addFirepit)
+                        if (roll % 11 == 0 && addFirepit)
                         {
                             if (nT != TileType.VALUE_EMPTY && rT != TileType.VALUE_EMPTY && lT != TileType.VALUE_EMPTY && dT != TileType.VALUE_EMPTY)
                             {
@@ -588,9 +588,9 @@ public class DungeonGenerator : MonoBehaviour
                         // Rolls divisible by 6 go to drawers. The barrel branches exclude
                         // multiples of 6 themselves as well. Furniture is pushed against the first
                         // empty side found, checked in the order north, south, west, east.
-                        if (r3 % 6 == 0 && (addDrawer || addSmallDrawer))
+                        if (roll % 6 == 0 && (addDrawer || addSmallDrawer))
                         {
-                            if (addDrawer && r3 % 4 == 0)
+                            if (addDrawer && roll % 4 == 0)
                             {
                                 if (nT == TileType.VALUE_EMPTY)
                                 {
@@ -629,7 +629,7 @@ public class DungeonGenerator : MonoBehaviour
                                 }
                             }
                         }
-                        else if (addBarrel && r3 % 7 == 0 && r3 % 6 != 0)
+                        else if (addBarrel && roll % 7 == 0 && roll % 6 != 0)
                         {
                             if (nT == TileType.VALUE_EMPTY)
                             {
@@ -648,7 +648,7 @@ public class DungeonGenerator : MonoBehaviour
                                 newBarrel(i, j, l, nodes[l, i, j], -1, true);
                             }
                         }
-                        else if (addBarrelBunch && r3 % 8 == 0 && r3 % 6 != 0)
+                        else if (addBarrelBunch && roll % 8 == 0 && roll % 6 != 0)
                         {
                             if (nT == TileType.VALUE_EMPTY)
                             {
@@ -670,7 +670,7 @@ public class DungeonGenerator : MonoBehaviour
                         // Paintings do not check addPaint here; newPainting1 and newPainting2
                         // return null when they are turned off. A roll that is divisible by both
                         // 11 and 12 picks painting 1.
-                        if (r3 % 11 == 0)
+                        if (roll % 11 == 0)
                         {
                             if (nT == TileType.VALUE_EMPTY)
                             {
@@ -689,7 +689,7 @@ public class DungeonGenerator : MonoBehaviour
                                 newPainting1(i, j, l, nodes[l, i, j], -1, true);
                             }
                         }
-                        else if (r3 % 12 == 0)
+                        else if (roll % 12 == 0)
                         {
                             if (nT == TileType.VALUE_EMPTY)
                             {
@@ -716,19 +716,19 @@ public class DungeonGenerator : MonoBehaviour
                         {
                             if (dT == TileType.VALUE_EMPTY && lT == TileType.VALUE_EMPTY && rT == TileType.VALUE_EMPTY)
                             {
-                                newCell(i, j, l, nodes[l, i, j], -1, false, r3);
+                                newCell(i, j, l, nodes[l, i, j], -1, false, roll);
                             }
                             if (nT == TileType.VALUE_EMPTY && lT == TileType.VALUE_EMPTY && rT == TileType.VALUE_EMPTY)
                             {
-                                newCell(i, j, l, nodes[l, i, j], 1, false, r3);
+                                newCell(i, j, l, nodes[l, i, j], 1, false, roll);
                             }
                             if (nT == TileType.VALUE_EMPTY && dT == TileType.VALUE_EMPTY && rT == TileType.VALUE_EMPTY)
                             {
-                                newCell(i, j, l, nodes[l, i, j], -1, true, r3);
+                                newCell(i, j, l, nodes[l, i, j], -1, true, roll);
                             }
                             if (nT == TileType.VALUE_EMPTY && dT == TileType.VALUE_EMPTY && lT == TileType.VALUE_EMPTY)
                             {
-                                newCell(i, j, l, nodes[l, i, j], 1, true, r3);
+                                newCell(i, j, l, nodes[l, i, j], 1, true, roll);
                             }
                         }
                     }
@@ -738,18 +738,18 @@ public class DungeonGenerator : MonoBehaviour
                     // adding a disabled object still shifts every roll that follows.
                     foreach (CustomObject obj in customObjectContainer.list.customObjects)
                     {
-                        r3 = rand.Next(200);
+                        roll = rand.Next(200);
                         if (!obj.toggle)
                         { continue; }
                         // With useChance set, genChance is read as a fraction of the roll, which
                         // runs from 0 to 199.
-                        if (r3 > (int)(200 * obj.genChance) && obj.useChance)
+                        if (roll > (int)(200 * obj.genChance) && obj.useChance)
                         { continue; }
                         bool result = false;
                         int dir = 0;
                         bool horizontal = false;
-                        bool lastchecktype = false;
-                        OrientationEnum prioritize = OrientationEnum.Automatic;
+                        bool requirementsChanged = false;
+                        OrientationEnum checkedDirection = OrientationEnum.Automatic;
                         NeighborRequirementPreset tempsouthbound;
                         tempsouthbound = obj.genRequirements.NorthboundPreset;
                         // Keeps a copy of the requirements as they were authored. The directional
@@ -764,7 +764,7 @@ public class DungeonGenerator : MonoBehaviour
                         bool south = false;
                         bool east = false;
                         bool west = false;
-                        bool useAnonymousOrientation = obj.orientation != OrientationEnum.Automatic;
+                        bool useFixedOrientation = obj.orientation != OrientationEnum.Automatic;
 
 
                         if (obj.genRequirements.NorthboundPreset == NeighborRequirementPreset.NoRequirements)
@@ -786,60 +786,60 @@ public class DungeonGenerator : MonoBehaviour
                     checkNorth:
                         if (!result && north)
                         {
-                            prioritize = OrientationEnum.Northbound;
+                            checkedDirection = OrientationEnum.Northbound;
                             result = isTileMatching(obj.genRequirements.northeast, nrT);
                             if (!result && obj.genRequirements.northeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.north, nT);
                             if (!result && obj.genRequirements.north != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.northwest, ulT);
                             if (!result && obj.genRequirements.northwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.east, rT);
                             if (!result && obj.genRequirements.east != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.center, cT);
                             if (!result && obj.genRequirements.center != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.west, lT);
                             if (!result && obj.genRequirements.west != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southeast, drT);
                             if (!result && obj.genRequirements.southeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.south, dT);
                             if (!result && obj.genRequirements.south != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southwest, dlT);
                             if (!result && obj.genRequirements.southwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { north = false; goto checkNorth; } else goto extension; }
+                                { north = false; goto checkNorth; } else goto place; }
                         }
                         // With automatic orientation, a north match faces the object with dir -1
                         // along the z axis.
-                        if (result && !useAnonymousOrientation)
+                        if (result && !useFixedOrientation)
                         {
                             horizontal = false;
                             dir = -1;
-                            goto extension;
+                            goto place;
                         }
                         else if (result || !obj.autoDirectional)
-                        { goto extension; }
+                        { goto place; }
 
                     checkSouth:
-                        prioritize = OrientationEnum.Southbound;
+                        checkedDirection = OrientationEnum.Southbound;
                         if (!result && south)
                         {
-                            lastchecktype = true;
+                            requirementsChanged = true;
                             // A named preset replaces the requirements in place. The automatic
                             // variant starts again from the saved copy so that the variant
                             // transforms are not applied twice.
@@ -851,53 +851,53 @@ public class DungeonGenerator : MonoBehaviour
                             result = isTileMatching(obj.genRequirements.northeast, nrT);
                             if (!result && obj.genRequirements.northeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.north, nT);
                             if (!result && obj.genRequirements.north != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.northwest, ulT);
                             if (!result && obj.genRequirements.northwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.east, rT);
                             if (!result && obj.genRequirements.east != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.center, cT);
                             if (!result && obj.genRequirements.center != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.west, lT);
                             if (!result && obj.genRequirements.west != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southeast, drT);
                             if (!result && obj.genRequirements.southeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.south, dT);
                             if (!result && obj.genRequirements.south != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southwest, dlT);
                             if (!result && obj.genRequirements.southwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { south = false; goto checkSouth; } else goto extension; }
+                                { south = false; goto checkSouth; } else goto place; }
                         }
-                        if (result && !useAnonymousOrientation)
+                        if (result && !useFixedOrientation)
                         {
                             horizontal = false;
                             dir = 1;
-                            goto extension;
+                            goto place;
                         }
-                        else if (result) goto extension;
+                        else if (result) goto place;
 
                     checkEast:
-                        prioritize = OrientationEnum.Eastbound;
+                        checkedDirection = OrientationEnum.Eastbound;
                         if (!result && east)
                         {
-                            lastchecktype = true;
+                            requirementsChanged = true;
                             if (obj.genRequirements.EastboundPreset != NeighborRequirementPreset.AutomaticEastbound)
                                 obj.genRequirements.initPreset(obj.genRequirements.EastboundPreset);
                             else
@@ -906,54 +906,54 @@ public class DungeonGenerator : MonoBehaviour
                             result = isTileMatching(obj.genRequirements.northeast, nrT);
                             if (!result && obj.genRequirements.northeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.north, nT);
                             if (!result && obj.genRequirements.north != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.northwest, ulT);
                             if (!result && obj.genRequirements.northwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.east, rT);
                             if (!result && obj.genRequirements.east != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.center, cT);
                             if (!result && obj.genRequirements.center != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.west, lT);
                             if (!result && obj.genRequirements.west != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southeast, drT);
                             if (!result && obj.genRequirements.southeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.south, dT);
                             if (!result && obj.genRequirements.south != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southwest, dlT);
                             if (!result && obj.genRequirements.southwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { east = false; goto checkEast; } else goto extension; }
+                                { east = false; goto checkEast; } else goto place; }
                         }
-                        if (result && !useAnonymousOrientation)
+                        if (result && !useFixedOrientation)
                         {
                             horizontal = true;
                             dir = 1;
-                            goto extension;
+                            goto place;
                         }
                         else if (result)
-                        { goto extension; }
+                        { goto place; }
 
                     checkWest:
-                        prioritize = OrientationEnum.Westbound;
+                        checkedDirection = OrientationEnum.Westbound;
                         if (!result && west)
                         {
-                            lastchecktype = true;
+                            requirementsChanged = true;
                             if (obj.genRequirements.WestboundPreset != NeighborRequirementPreset.AutomaticWestbound)
                                 obj.genRequirements.initPreset(obj.genRequirements.WestboundPreset);
                             else
@@ -962,41 +962,41 @@ public class DungeonGenerator : MonoBehaviour
                             result = isTileMatching(obj.genRequirements.northeast, nrT);
                             if (!result && obj.genRequirements.northeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.north, nT);
                             if (!result && obj.genRequirements.north != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.northwest, ulT);
                             if (!result && obj.genRequirements.northwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.east, rT);
                             if (!result && obj.genRequirements.east != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.center, cT);
                             if (!result && obj.genRequirements.center != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.west, lT);
                             if (!result && obj.genRequirements.west != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southeast, drT);
                             if (!result && obj.genRequirements.southeast != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.south, dT);
                             if (!result && obj.genRequirements.south != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                             result = isTileMatching(obj.genRequirements.southwest, dlT);
                             if (!result && obj.genRequirements.southwest != NeighborRequirements.NOREQUIREMENT)
                             { if (multipleAllowed)
-                                { west = false; goto checkWest; } else goto extension; }
+                                { west = false; goto checkWest; } else goto place; }
                         }
-                        if (result && !useAnonymousOrientation)
+                        if (result && !useFixedOrientation)
                         {
                             horizontal = true;
                             dir = -1;
@@ -1004,8 +1004,8 @@ public class DungeonGenerator : MonoBehaviour
 
                     // A fixed orientation overrides any direction set by the checks, using the
                     // same mapping as the automatic case.
-                    extension:
-                        if (useAnonymousOrientation)
+                    place:
+                        if (useFixedOrientation)
                         {
                             switch (obj.orientation)
                             {
@@ -1036,7 +1036,7 @@ public class DungeonGenerator : MonoBehaviour
                         // direction that matches.
                         if (obj.autoDirectional)
                         {
-                            switch (prioritize)
+                            switch (checkedDirection)
                             {
                                 case OrientationEnum.Northbound:
                                     result = false;
@@ -1054,7 +1054,7 @@ public class DungeonGenerator : MonoBehaviour
                         // Any directional variant changed obj.genRequirements, so it is restored
                         // before the next tile. Without this, every later tile would be tested
                         // against the rotated rules.
-                        if (lastchecktype)
+                        if (requirementsChanged)
                         {
                             obj.genRequirements = (NeighborRequirements)temppresetstorage.Clone();
                         }
@@ -1347,9 +1347,9 @@ public class DungeonGenerator : MonoBehaviour
         }
         if (customObject.GetComponent<SpawnableMob>() != null)
             customObject.GetComponent<SpawnableMob>().enabled = false;
-        // This holds the prefab's own rotation, not its scale. It is applied after the facing
-        // rotation so that the authored tilt is kept.
-        Vector3 prevscale = customObject.transform.rotation.eulerAngles;
+        // The prefab's own rotation is applied after the facing rotation so that the authored tilt
+        // is kept.
+        Vector3 prefabRotation = customObject.transform.rotation.eulerAngles;
         Vector3 nodeOrigin = getNodeCenter(i, j, l);
         customObject.transform.rotation = Quaternion.identity;
         customObject.transform.position = this.gameObject.transform.position;
@@ -1376,7 +1376,7 @@ public class DungeonGenerator : MonoBehaviour
         {
             customObject.transform.Rotate(0, (90 * -direction), 0);
         }
-        customObject.transform.Rotate(prevscale);
+        customObject.transform.Rotate(prefabRotation);
 
         UnlinkNavmapAndMobs(customObject);
         return customObject;
