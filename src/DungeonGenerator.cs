@@ -385,13 +385,12 @@ public class DungeonGenerator : MonoBehaviour
     /// </summary>
     private Vector3 getNodeCenter(int i, int j, int l)
     {
-        Vector3 position = new Vector3
+        return new Vector3
             (
             i * nodeSize.x - m.mapsize / 2 * nodeSize.x,
             floorHeight * 2 + (m.levels / 2 - l) * (nodeSize.y + (floorHeight * 2)),
             j * nodeSize.z - m.mapsize / 2 * nodeSize.z
             );
-        return position;
     }
 
     //Map Generation
@@ -750,16 +749,13 @@ public class DungeonGenerator : MonoBehaviour
                         bool horizontal = false;
                         bool requirementsChanged = false;
                         OrientationEnum checkedDirection = OrientationEnum.Automatic;
-                        NeighborRequirementPreset tempsouthbound;
-                        tempsouthbound = obj.genRequirements.NorthboundPreset;
                         // Keeps a copy of the requirements as they were authored. The directional
                         // variants below overwrite obj.genRequirements, and this copy is used to
                         // restore them.
                         NeighborRequirements temppresetstorage = (NeighborRequirements)obj.genRequirements.Clone();
-                        bool multipleAllowed = false;
                         // Only when some direction other than north has a preset can a failed
                         // check move on to another direction instead of giving up.
-                        multipleAllowed = obj.genRequirements.SouthboundPreset != NeighborRequirementPreset.NoRequirements || obj.genRequirements.EastboundPreset != NeighborRequirementPreset.NoRequirements || obj.genRequirements.WestboundPreset != NeighborRequirementPreset.NoRequirements;
+                        bool multipleAllowed = obj.genRequirements.SouthboundPreset != NeighborRequirementPreset.NoRequirements || obj.genRequirements.EastboundPreset != NeighborRequirementPreset.NoRequirements || obj.genRequirements.WestboundPreset != NeighborRequirementPreset.NoRequirements;
                         bool north = false;
                         bool south = false;
                         bool east = false;
@@ -1190,12 +1186,11 @@ public class DungeonGenerator : MonoBehaviour
     /// </summary>
     public void spawnPlayer()
     {
-        int r = rand.Next(spawns.Count);
-        Vector3 loc = new Vector3(spawns[r].x, spawns[r].y, spawns[r].z);
+        Vector3 loc = spawns[rand.Next(spawns.Count)];
         int i = (int)loc.x;
         int j = (int)loc.y;
         int l = (int)loc.z;
-        player.transform.position = getNodeCenter(i, j, l) + new Vector3(0, 0, 0);
+        player.transform.position = getNodeCenter(i, j, l);
     }
 
     public void spawnMobs()
@@ -1286,7 +1281,7 @@ public class DungeonGenerator : MonoBehaviour
         catch { Debug.Log("Map Corrupted / " + rs); }
         try { l = int.Parse(rl); }
         catch { Debug.Log("Map Corrupted / " + rl); }
-        string temp = reader.ReadLine();
+        reader.ReadLine();
         short[,,] result = new short[l, ms, ms];
         for (int z = 0; z < l; z++)
         {
@@ -1314,7 +1309,6 @@ public class DungeonGenerator : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(this.currentMapPath) && useSavedMap)
         {
-            string name = Path.GetFileNameWithoutExtension(this.currentMapPath);
             m.loadMap(this.currentMapPath);
             m.saveMap(Application.dataPath + "/Resources/PDTFiles/Saved Data/Level.txt", m.map, m.mapsize, m.seed, m.levels);
         }
@@ -1337,7 +1331,7 @@ public class DungeonGenerator : MonoBehaviour
         {
             try
             {
-                customObject = (GameObject)Instantiate(Resources.Load("PDTFiles/Required Objects/" + obj.savePathName, typeof(GameObject)) as GameObject);
+                customObject = Instantiate(Resources.Load("PDTFiles/Required Objects/" + obj.savePathName, typeof(GameObject)) as GameObject);
             }
             catch (Exception e)
             {
@@ -1720,23 +1714,21 @@ public class DungeonGenerator : MonoBehaviour
         Vector3 nodeOrigin = getNodeCenter(i, j, l);
         if (flr)
         {
-            GameObject qq = Instantiate(floor);
-            qq.SetActive(true);
-            qq.transform.parent = node.transform;
-            qq.transform.position = this.gameObject.transform.position;
-            qq.transform.Translate(nodeOrigin + floorTranslation);
-            qq.name = "Tile" + i + "," + j;
-            f = qq;
+            f = Instantiate(floor);
+            f.SetActive(true);
+            f.transform.parent = node.transform;
+            f.transform.position = this.gameObject.transform.position;
+            f.transform.Translate(nodeOrigin + floorTranslation);
+            f.name = "Tile" + i + "," + j;
         }
         else
         {
-            GameObject rr = Instantiate(ceiling);
-            rr.SetActive(true);
-            rr.transform.parent = node.transform;
-            rr.transform.position = this.gameObject.transform.position;
-            rr.transform.Translate(nodeOrigin + ceilingTranslation);
-            rr.name = "Roof" + i + "," + j;
-            f = rr;
+            f = Instantiate(ceiling);
+            f.SetActive(true);
+            f.transform.parent = node.transform;
+            f.transform.position = this.gameObject.transform.position;
+            f.transform.Translate(nodeOrigin + ceilingTranslation);
+            f.name = "Roof" + i + "," + j;
         }
         try
         {
