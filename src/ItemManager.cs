@@ -74,7 +74,7 @@ public class ItemManager : MonoBehaviour
 			{
 				item = ItemType.KEY;
 				
-				obj = Instantiate(key) as GameObject;
+				obj = Instantiate(key);
 				obj.transform.position = gameObject.transform.position;
 				obj.transform.rotation = gameObject.transform.rotation;
 			}
@@ -82,7 +82,7 @@ public class ItemManager : MonoBehaviour
 			{
 				item = ItemType.OIL;
 				
-				obj = Instantiate(oil) as GameObject;
+				obj = Instantiate(oil);
 				obj.transform.position = gameObject.transform.position;
 				obj.transform.rotation = gameObject.transform.rotation;
 			}
@@ -90,7 +90,7 @@ public class ItemManager : MonoBehaviour
 			{
 				item = ItemType.COIN;
 				
-				obj = Instantiate(coin) as GameObject;
+				obj = Instantiate(coin);
 				obj.transform.position = gameObject.transform.position;
 				obj.transform.rotation = gameObject.transform.rotation;
 			}
@@ -98,7 +98,7 @@ public class ItemManager : MonoBehaviour
 			{
 				item = ItemType.CANDLE;	
 				
-				obj = Instantiate(candle) as GameObject;
+				obj = Instantiate(candle);
 				obj.transform.position = gameObject.transform.position;
 				obj.transform.rotation = gameObject.transform.rotation;
 			}

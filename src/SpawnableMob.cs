@@ -88,9 +88,8 @@ public class SpawnableMob : MonoBehaviour
 
             }
         }
-        catch (Exception e)
+        catch (Exception)
         {
-            ;
         }
         if (started)
         {
@@ -119,7 +118,7 @@ public class SpawnableMob : MonoBehaviour
                         lastKnownPos = new Vector3(rand.Next(-100, 100), rand.Next(-20, 20), rand.Next(-100, 100));
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }
